@@ -1073,6 +1073,7 @@ public Reader()
              i++;
              if(i == rp)
              {   RefPoints.Remove(loc);
+                 RefPoMax--;
                  return;
              }
          }
@@ -1407,7 +1408,7 @@ setRefPoint(RefPoNumber);
             if(TryFileOpenCount < 5)
             {
             char cc = ';';
-            string[] titles = menuGpsRecMessage.Split(cc);
+            string[] titles = menuGpsConMessage.Split(cc);
             string message = titles[1].Trim() + comPort.ToString() +" "+ titles[2].Trim()+"\r\n"+titles[3].Trim();
             if(DialogResult.Yes == MessageBox.Show(message, titles[0], MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2)) 
         {               connect(comPort,true);}}
@@ -1512,6 +1513,7 @@ setRefPoint(RefPoNumber);
               if(saveIntv > 30) SaveInterval = saveIntv;
 	      if(s.Length > 14)  Filter.maxCountIni = int.Parse(s[15]); }
 	    catch(Exception){}
+	    Filter.setMaxCount(Filter.maxCountIni);
             }
             try
             {
