@@ -7,7 +7,7 @@ if [ "$1" = --play ]; then
     while :; do
         while IFS= read -r line; do
             case "$line" in '$GPRMC'*) sleep 1 ;; esac
-            printf '%s\r\n' "$line"
+            printf '%s\r\n' "$line" || exit
         done < "$2"
     done
 fi

@@ -1,0 +1,44 @@
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+[Collection("program")]
+public class StartTests
+{
+    TrackerProgram program;
+
+    public StartTests(TrackerProgram program)
+    {
+        this.program = program;
+    }
+
+    [Fact]
+    public void theReceiversPositionReachesTheWindow()
+    {
+        // The walk starts at 10:00 UTC on 13.12.26 at 7.2 km/h; UTCOffset 1.
+        Assert.Contains("13.12.26 11:00:", program.startTime);
+        Assert.Contains("007.2 kmh", program.startTacho);
+    }
+
+    [Fact]
+    public void theMenusAreLabelledFromTheLanguageFile()
+    {
+        program.show("Tacho");
+        Assert.Equal(new[] { "Exit", "Menu" }, program.ui(() => new[] { program.reader.Menu.MenuItems[0].Text, program.reader.Menu.MenuItems[1].Text }));
+        program.show("TrackView");
+        Assert.Equal("ScalePlus 4", program.ui(() => program.reader.Menu.MenuItems[1].MenuItems[2].Text));
+    }
+
+    [Fact]
+    public void aLostReceiverSavesTheTrackAndOffersARetry()
+    {
+        Assert.Equal("Reception at COM7 failed.\r\nTry again?", program.lostMessage);
+        Assert.Contains("52.50", File.ReadAllText(Path.Combine(TrackerProgram.folder, "Tracker/Tracks/SavedTrack.trk")));
+        string[] trace = File.ReadAllLines(Path.Combine(TrackerProgram.folder, "Tracker/DebugAndTraceNmea.tmp"));
+        Assert.Equal(5, trace.Length / 2);
+        Assert.Contains("TFOCount 5", trace[8]);
+        // The retry reconnected: the program decodes again.
+        program.receive(TrackerProgram.sentence("GPRMC,120000.000,A,5231.0000,N,01318.0000,E,3.89,0.0,131226,,,A"));
+        Assert.Equal(52.51667, Reader.gprmc.latitude, 5);
+    }
+}
