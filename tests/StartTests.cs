@@ -38,7 +38,8 @@ public class StartTests
         Assert.Equal(5, trace.Length / 2);
         Assert.Contains("TFOCount 5", trace[8]);
         // The retry reconnected: the program decodes again.
-        program.receive(TrackerProgram.sentence("GPRMC,120000.000,A,5231.0000,N,01318.0000,E,3.89,0.0,131226,,,A"));
-        Assert.Equal(52.51667, Reader.gprmc.latitude, 5);
+        double north = Reader.lastLocation.getLatitude() + 20 / 111320.0;
+        program.receive(TrackerProgram.fix(20, 0, 0, 3.89));
+        Assert.Equal(north, Reader.gprmc.latitude, 4);
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -144,14 +145,12 @@ public class TrackerProgram : IDisposable
     }
 
     /// <summary>
-    /// Clicks the menu item whose text starts with the given one (the first such item without
-    /// items of its own) and answers the dialogs that the click opens, one answer each.
+    /// Runs the action in the window's thread and answers the dialogs that it opens, one answer
+    /// each; returns their texts.
     /// </summary>
-    public string[] click(string text, params DialogResult[] answers)
+    public string[] run(MethodInvoker action, params DialogResult[] answers)
     {
-        MenuItem item = ui(() => find(reader.Menu.MenuItems, text));
-        Assert.True(item != null, "no menu item " + text);
-        IAsyncResult done = reader.BeginInvoke(new MethodInvoker(item.PerformClick));
+        IAsyncResult done = reader.BeginInvoke(action);
         string[] messages = new string[answers.Length];
         for (int i = 0; i < answers.Length; i++)
         {
@@ -160,8 +159,20 @@ public class TrackerProgram : IDisposable
             answer(dialog, answers[i]);
         }
         if (!done.AsyncWaitHandle.WaitOne(30000))
-            throw new TimeoutException(text + " did not end: " + ui(() => string.Join(" | ", Application.OpenForms.Cast<Form>().Where(f => f != reader).Select(messageOf))));
+            throw new TimeoutException("no end, dialogs: " + ui(() => string.Join(" | ", Application.OpenForms.Cast<Form>().Where(f => f != reader).Select(messageOf))));
+        reader.EndInvoke(done);
         return messages;
+    }
+
+    /// <summary>
+    /// Clicks the menu item whose text starts with the given one (the first such item without
+    /// items of its own).
+    /// </summary>
+    public string[] click(string text, params DialogResult[] answers)
+    {
+        MenuItem item = ui(() => find(reader.Menu.MenuItems, text));
+        Assert.True(item != null, "no menu item " + text);
+        return run(item.PerformClick, answers);
     }
 
     /// <summary>
@@ -171,6 +182,43 @@ public class TrackerProgram : IDisposable
     {
         if (ui(() => find(reader.Menu.MenuItems, "Menu")) != null) click("Menu");
         click(view);
+    }
+
+    public T view<T>() where T : Control
+    {
+        return ui(() => Reader.mainPanel.Controls.OfType<T>().First());
+    }
+
+    public Bitmap render(Control c)
+    {
+        return ui(() =>
+        {
+            Bitmap b = new Bitmap(c.Width, c.Height);
+            c.DrawToBitmap(b, new Rectangle(0, 0, c.Width, c.Height));
+            return b;
+        });
+    }
+
+    /// <summary>
+    /// RMC and GGA of a fix the given metres north and east of the last position; gga holds the
+    /// quality, satellites used, HDOP and altitude.
+    /// </summary>
+    public static string fix(double north, double east, int course, double knots, string gga = "1,06,1.2,40.0")
+    {
+        double lat = Reader.lastLocation.getLatitude() + north / 111320.0;
+        double lon = Reader.lastLocation.getLongitude() + east / (111320.0 * Math.Cos(lat * Math.PI / 180));
+        second++;
+        string time = "12" + (second / 60 % 60).ToString("00") + (second % 60).ToString("00") + ".000";
+        string position = degrees(lat, "00") + ",N," + degrees(lon, "000") + ",E";
+        return sentence("GPRMC," + time + ",A," + position + "," + knots.ToString("0.00", Reader.cF) + "," + course + ".0,131226,,,A")
+            + sentence("GPGGA," + time + "," + position + "," + gga + ",M,44.0,M,,");
+    }
+
+    static int second = 0;
+
+    static string degrees(double d, string format)
+    {
+        return ((int)d).ToString(format) + ((d - (int)d) * 60).ToString("00.0000", Reader.cF);
     }
 
     static MenuItem find(Menu.MenuItemCollection items, string text)
