@@ -62,6 +62,8 @@ public class DebugAndTrace : Panel
     //_____________________________________________________________________________________________________________________
     public void update(string str)
     {
+        // Under Mono the text box throws when its text is replaced under the last update's selection.
+        TraceBox.Select(0, 0);
         // Past 5000 characters the whole text is dropped, which keeps the box from growing without
         // bound.
         if (TraceBox.Text.Length > 5000)
