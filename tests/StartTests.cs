@@ -34,9 +34,8 @@ public class StartTests
     {
         Assert.Equal("Reception at COM7 failed.\r\nTry again?", program.lostMessage);
         Assert.Contains("52.50", File.ReadAllText(Path.Combine(TrackerProgram.folder, "Tracker/Tracks/SavedTrack.trk")));
-        string[] trace = File.ReadAllLines(Path.Combine(TrackerProgram.folder, "Tracker/DebugAndTraceNmea.tmp"));
-        Assert.Equal(5, trace.Length / 2);
-        Assert.Contains("TFOCount 5", trace[8]);
+        Assert.Equal(5, program.lostTrace.Split(new[] { "Exception in run: TFOCount" }, System.StringSplitOptions.None).Length - 1);
+        Assert.Contains("TFOCount 5", program.lostTrace);
         // The retry reconnected: the program decodes again.
         double north = Reader.lastLocation.getLatitude() + 20 / 111320.0;
         program.receive(TrackerProgram.fix(20, 0, 0, 3.89));

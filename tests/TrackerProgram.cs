@@ -19,7 +19,7 @@ public class TrackerProgram : IDisposable
 {
     public static string folder;
     public Reader reader;
-    public string startTime, startTacho, lostMessage;
+    public string startTime, startTacho, lostMessage, lostTrace;
     Process receiver;
     Stream feed;
     long blocks = 0, ticks;
@@ -57,6 +57,7 @@ public class TrackerProgram : IDisposable
         receiver.Kill();
         Form lost = waitForDialog();
         lostMessage = messageOf(lost);
+        lostTrace = File.ReadAllText("Tracker/DebugAndTraceNmea.tmp");
         receiver = start("socat", "pty,raw,echo=0,link=COM7 STDIO");
         waitFor(() => File.Exists("COM7"), "the feeder's port");
         feed = receiver.StandardInput.BaseStream;
