@@ -19,7 +19,7 @@ public class RefPointControl : Panel
 
         list.Location = new Point(1, 1);
         list.Size = new Size(w - 2, h - 2);
-        list.Font = new Font(FontFamily.GenericMonospace, 7, FontStyle.Regular);
+        list.Font = new Font(FontFamily.GenericMonospace, 6, FontStyle.Regular);
         Controls.Add(list);
     }
 

@@ -40,7 +40,7 @@ public class ViewTests
         program.receive(satellites() + TrackerProgram.fix(5, 5, 45, 2.0, "2,05,1.2,123.4"));
         string[] summary = program.ui(() => program.view<SummaryControl>().Controls.Cast<Control>().Select(c => c.Text).ToArray());
         Assert.Equal(new[] { "Latitude", Reader.gprmc.latitude.ToString("00.00000", Reader.cF), "Longitude", Reader.gprmc.longitude.ToString("000.00000", Reader.cF),
-            "Altitude", "123.4 m", "Mode", "", "Quality", "2", "Sats used", "5", "Sats in view", "4" }, summary);
+            "Altitude", "123.4 m", "Mode", Reader.gprmc.modus, "Quality", "2", "Sats used", "5", "Sats in view", "4" }, summary);
 
         SignalTrackingControl bars = program.view<SignalTrackingControl>();
         Bitmap b = program.render(bars);
