@@ -21,6 +21,7 @@ public class TrackerProgram : IDisposable
     public Reader reader;
     public string startTime, startTacho, lostMessage, lostTrace;
     Process receiver;
+    Thread program;
     Stream feed;
     long blocks = 0, ticks;
     object feedLock = new object();
@@ -40,7 +41,7 @@ public class TrackerProgram : IDisposable
         receiver = start("bash", Path.Combine(bin, "gps-receiver.sh") + " 7 " + Path.Combine(bin, "walk.nmea"));
         waitFor(() => File.Exists("COM7"), "the receiver's port");
 
-        Thread program = new Thread(() =>
+        program = new Thread(() =>
         {
             EventHandler started = null;
             started = (o, e) => { Application.Idle -= started; reader = (Reader)Reader.mainPanel.FindForm(); };
@@ -82,6 +83,7 @@ public class TrackerProgram : IDisposable
         running = false;
         reader.BeginInvoke(new MethodInvoker(Application.Exit));
         receiver.Kill();
+        if (program.Join(10000)) Directory.Delete(folder, true);
     }
 
     public static void waitFor(Func<bool> condition, string what)
