@@ -56,9 +56,8 @@ public abstract class NMEASentence {
 		try
 		{
         if (s.Length > 0) {
-          // Parses as single precision with Reader.cF, so fractional digits beyond float range are
-          // lost.
-          return Single.Parse(s, Reader.cF);
+          // Parses as double precision with Reader.cF, so '.' is the decimal separator.
+          return Double.Parse(s, Reader.cF);
         } else {
           return 0;
         }

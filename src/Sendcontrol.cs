@@ -522,9 +522,8 @@ public class RouteTrackingControl : Panel
     {
         try
         {
-            // The value is parsed as a single, so it keeps only about 7 significant digits. An
-            // empty string gives 0.
-            if (s.Length > 0) return Single.Parse(s, Reader.cF);
+            // The value is parsed as a double. An empty string gives 0.
+            if (s.Length > 0) return Double.Parse(s, Reader.cF);
             else return 0;
         }
         catch (Exception)

@@ -20,6 +20,14 @@ public class ReceiveTests
     }
 
     [Fact]
+    public void theMinutesKeepAllTheirDecimals()
+    {
+        program.receive(TrackerProgram.sentence("GPRMC,120000.000,V,5230.01234,N,01318.01234,E,0.00,0.0,131226,,,N"));
+        Assert.Equal(52 + 30.01234 / 60, Reader.gprmc.latitude, 12);
+        Assert.Equal(13 + 18.01234 / 60, Reader.gprmc.longitude, 12);
+    }
+
+    [Fact]
     public void aSentenceWithAWrongChecksumIsNotTaken()
     {
         double north = Reader.lastLocation.getLatitude() + 10 / 111320.0;
