@@ -1084,7 +1084,7 @@ public Reader()
 /// </summary>
 private void setRefPointText()
     {
-if(LandScape == false) RefPoL.Text = String.Format(" {0:0000.00} km\n {1:000}°\n ",RefPoDistance/1000.0,(int)RefPoAngle)+refPointLocation.getProvider();
+if(LandScape == true) RefPoL.Text = String.Format(" {0:0000.00} km\n {1:000}°\n ",RefPoDistance/1000.0,(int)RefPoAngle)+refPointLocation.getProvider();
      else      RefPoL.Text = String.Format("{0:0000.00} km {1:000}° ",RefPoDistance/1000.0,(int)RefPoAngle)+refPointLocation.getProvider();
 if(RefPoL.Text.Length > RefPoTextLn)  RefPoL.Text  = RefPoL.Text.Substring(0,RefPoTextLn);
     }
@@ -1098,7 +1098,9 @@ if(RefPoL.Text.Length > RefPoTextLn)  RefPoL.Text  = RefPoL.Text.Substring(0,Ref
         try{  loc = getRefPoint(r);}
 	catch(Exception e){MessageBox.Show("setRefPoint: r = "+r.ToString()+", e "+e.Message); return;}
 
-        // An empty RefPoints makes loc null here, and the exception is not caught.
+        // An empty RefPoints makes loc null here; the home location then stands in for a reference
+        // point.
+        if(loc == null) loc = homeLocation;
         loc.OnOff = true;
 	refPointLocation = loc;
 
@@ -1382,6 +1384,9 @@ setRefPoint(RefPoNumber);
               serialPort.StopBits = System.IO.Ports.StopBits.One;
               serialPort.RtsEnable = true;
               serialPort.DtrEnable = true;
+              // A receiver that stops sending fails the read after 2 s, which run counts as a
+              // failed read, instead of holding the window for ever.
+              serialPort.ReadTimeout = 2000;
             traceBox.update2Line("Connect, SerialPort : " + serialPort.ToString());
         try
         {   

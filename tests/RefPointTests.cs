@@ -42,6 +42,26 @@ public class RefPointTests
     }
 
     [Fact]
+    public void deletingEveryPointLeavesTheHomeLocationAsReferencePoint()
+    {
+        program.show("RefPoints");
+        program.ui(() => { program.reader.writeTrackerIni(); return 0; });
+        try
+        {
+            while (Reader.RefPoints.Count > 0) program.click("Delete");
+            Assert.Equal("home", Reader.refPointLocation.getProvider());
+            double way = Reader.WayDistance;
+            program.receive(TrackerProgram.fix(5, 0, 0, 3.89));
+            Assert.Equal(way + 0.005, Reader.WayDistance, 3);
+        }
+        finally
+        {
+            program.ui(() => { program.reader.readTrackerIni(); return 0; });
+            program.click("Start");
+        }
+    }
+
+    [Fact]
     public void succAndPredCycleRoundThePoints()
     {
         program.show("RefPoints");

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -18,6 +19,9 @@ public class StartTests
         // The walk starts at 10:00 UTC on 13.12.26 at 7.2 km/h; UTCOffset 1.
         Assert.Contains("13.12.26 11:00:", program.startTime);
         Assert.Contains("007.2 kmh", program.startTacho);
+        // The display is wider than high: the reference-point line takes three rows, as the tacho line.
+        Label refPoint = program.ui(() => (Label)typeof(Reader).GetField("RefPoL", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+        Assert.Equal(3, program.ui(() => refPoint.Text).Split('\n').Length);
     }
 
     [Fact]
@@ -39,6 +43,15 @@ public class StartTests
         // The retry reconnected: the program decodes again.
         double north = Reader.lastLocation.getLatitude() + 20 / 111320.0;
         program.receive(TrackerProgram.fix(20, 0, 0, 3.89));
+        Assert.Equal(north, Reader.gprmc.latitude, 4);
+    }
+
+    [Fact]
+    public void aSilentReceiverFailsTheReadsAndTheNextSentencesAreDecoded()
+    {
+        program.silence(2);
+        double north = Reader.lastLocation.getLatitude() + 10 / 111320.0;
+        program.receive(TrackerProgram.fix(10, 0, 0, 3.89));
         Assert.Equal(north, Reader.gprmc.latitude, 4);
     }
 }

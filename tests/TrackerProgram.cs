@@ -140,6 +140,21 @@ public class TrackerProgram : IDisposable
         waitFor(() => Reader.TrackCount - ticks > last, "the program to read the sentences");
     }
 
+    /// <summary>
+    /// Sends nothing until the program has traced the given number of failed reads, which read no
+    /// block.
+    /// </summary>
+    public void silence(int reads)
+    {
+        Func<int> failed = () => File.ReadAllText("Tracker/DebugAndTraceNmea.tmp").Split(new[] { "Exception in run" }, StringSplitOptions.None).Length;
+        lock (feedLock)
+        {
+            int before = failed();
+            waitFor(() => failed() >= before + reads, "reads that fail");
+            ticks += failed() - before;
+        }
+    }
+
     public static string sentence(string body)
     {
         int c = 0;
