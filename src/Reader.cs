@@ -1360,7 +1360,7 @@ setRefPoint(RefPoNumber);
 	        tacho.update();
 		mainPanel.Refresh();	//notig,sonst angezeigte mainPanel nur wenn übermainPanel verdeckt.
 		
-       	this.SuspendLayout();
+       	this.ResumeLayout();
 		}
     }
 
@@ -1377,6 +1377,8 @@ setRefPoint(RefPoNumber);
     {
         if(con == true) //Then connect
         {	
+              // A port still open is closed first, so the device is free for the new one.
+              if(serialPort != null) serialPort.Close();
               serialPort = new System.IO.Ports.SerialPort();
               serialPort.BaudRate = comBaud; //4800
               serialPort.PortName = "COM" + port.ToString();
@@ -1408,15 +1410,15 @@ setRefPoint(RefPoNumber);
             serialPort.Close();
             traceBox.update2Line("SerPortClosed in connect TryFile "+TryFileOpenCount.ToString());
             // On a failed open the user is asked to retry only for the first 4 failures. A Yes
-            // recurses into connect, so each refusal or success unwinds the nesting. This method
-            // still returns false even if the retry succeeded.
+            // recurses into connect, so each refusal or success unwinds the nesting, and the retry's
+            // result is returned.
             if(TryFileOpenCount < 5)
             {
             char cc = ';';
             string[] titles = menuGpsConMessage.Split(cc);
             string message = titles[1].Trim() + comPort.ToString() +" "+ titles[2].Trim()+"\r\n"+titles[3].Trim();
             if(DialogResult.Yes == MessageBox.Show(message, titles[0], MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2)) 
-        {               connect(comPort,true);}}
+        {               return connect(comPort,true);}}
             return false;
         }
         }
@@ -1614,9 +1616,8 @@ setRefPoint(RefPoNumber);
                 b = sr.ReadLine();
                 {   string[] s = b.Split(cc);
                 menuSms.Text= s[0].Trim();
-		// The SMS submenu labels are set only when the line has more than 4 fields, yet index 5 is
-		// read.
-		if(s.Length > 4)
+		// The SMS submenu labels are set only when the line has all six fields.
+		if(s.Length > 5)
 		{  menuToMainFromSms.Text=menuItem2.Text;
                 menuShowSms.Text=s[1].Trim(); menuSendSms.Text=s[2].Trim();
                 menuSuccSms.Text=s[3].Trim(); menuPredSms.Text=s[4].Trim(); menuReadSms.Text=s[5].Trim();

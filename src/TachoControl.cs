@@ -120,7 +120,7 @@ public class TachoControl : Panel
       // Fills the labels at once so the placeholders are replaced when a location already exists.
       update();
       
-      SuspendLayout();
+      ResumeLayout();
     } // Tacho
     
     //_____________________________________________________________________________________________________________________
@@ -172,6 +172,6 @@ public class TachoControl : Panel
 				course.Text += String.Format(Reader.cF, "/{0:00}°r", erc);
 				
         
-        SuspendLayout();
+        ResumeLayout();
     } // updateTacho
 }
