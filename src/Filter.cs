@@ -53,7 +53,8 @@ class ParameterSet
 	}
 	
 	/// <summary>
-	/// Shrinking drops the oldest samples but always keeps at least one; growing removes nothing.
+	/// Shrinking drops the oldest samples beyond the new size, which is at least one; growing
+	/// removes nothing.
 	/// </summary>
 	public static void setMaxCount(int c)
 	{
@@ -63,7 +64,7 @@ class ParameterSet
 		int l = maxCount - c;
 		maxCount = c;
 		
-		for(int i=0;i<l && count > 1;i++)
+		for(int i=0;i<l && count > c;i++)
 		{
 			parameters.RemoveAt(0);
 			count--;
@@ -81,27 +82,28 @@ class ParameterSet
 		double spe=0;
 			
 		parameters.Add(new ParameterSet(lat, lon, alt, course, speed));
-		// Only one sample is dropped per call, so after a shrink the window reaches its size
-		// gradually.
-		if(count > maxCount)
+		// Samples beyond maxCount are dropped, so the window takes its new size at once.
+		while(count > maxCount)
 		{
 			parameters.RemoveAt(0);
 			count--;
 		}
+		// Courses are taken within 180 degrees of the oldest one, so 350 and 10 give 0, not 180.
+		double first = ((ParameterSet)parameters[0]).Course;
 		foreach(ParameterSet p in parameters)
 		{
 			la += p.Latitude;
 			lo += p.Longitude;
 			spe += p.Speed;
-			cou += p.Course;
+			cou += p.Course + (p.Course - first > 180 ? -360 : (first - p.Course > 180 ? 360 : 0));
 			al += p.Altitude;
 		}
 		
-		// count equals the number of stored samples here, so this is a plain mean; course is
-		// averaged arithmetically, so 350 and 10 give 180.
+		// count equals the number of stored samples here, so this is a plain mean; the course is
+		// brought back into 0 to 360.
 		Latitude = la / count;
 		Longitude = lo / count;
-		Course = cou / count;
+		Course = (cou / count + 360) % 360;
 		Speed = spe / count;
 		Altitude = al / count;
 	}

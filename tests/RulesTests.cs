@@ -33,14 +33,19 @@ public class RulesTests
                 double three = Filter.Latitude;
                 Filter.setMaxCount(2);
                 f.setParameter(5, 50, 0, 0, 0);
-                return new[] { three, Filter.Latitude, Filter.Longitude };
+                double[] last = { three, Filter.Latitude, Filter.Longitude, 0 };
+                f.setParameter(6, 60, 0, 350, 0);
+                f.setParameter(7, 70, 0, 10, 0);
+                last[3] = Filter.Course;
+                return last;
             }
             finally
             {
                 Filter.setMaxCount(Filter.maxCountIni);
             }
         });
-        Assert.Equal(new[] { 3.0, 4.5, 45.0 }, means);
+        // Courses either side of north average to north.
+        Assert.Equal(new[] { 3.0, 4.5, 45.0, 0 }, means);
     }
 
     [Fact]
