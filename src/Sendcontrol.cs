@@ -302,9 +302,11 @@ public class SendSmsControl : Panel
     public bool sendSMS(string phone, string message)
     {
         string outPath = Reader.wptpath + "TrackerSmsLog.log";
-        // The log is opened before sending, so if it cannot be opened the exception leaves this
-        // method and nothing is sent.
-        StreamWriter sw = new StreamWriter(outPath, true);
+        // A log that cannot be opened has been reported by logContact already; the message is sent
+        // all the same, and its SENT line goes nowhere.
+        TextWriter sw = TextWriter.Null;
+        try { sw = new StreamWriter(outPath, true); }
+        catch (Exception) { }
         SmsMessage sms = new SmsMessage(phone, message);
         try
         {
@@ -330,11 +332,11 @@ public class SendSmsControl : Panel
     public void writeTrackerSmsIni()
     {
         string path = Reader.wptpath + "TrackerSmsIni.ini";
-        // This overwrites the contacts file with the shown message text, not with the contact
-        // lines read from it.
+        // readContacts skips the first line as a header, so the contact lines follow one.
         using (StreamWriter sw = new StreamWriter(path))
         {
-            sw.Write(SmsText.Text);
+            sw.WriteLine("PhoneNo; Text; Greeting; Name");
+            foreach (string contact in contacts) sw.WriteLine(contact);
             sw.Close();
         }
     }

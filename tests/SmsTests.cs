@@ -36,17 +36,23 @@ public class SmsTests
         TextWriter console = Console.Out;
         StringWriter sent = new StringWriter();
         Console.SetOut(sent);
+        string log = Path.Combine(folder, "TrackerSmsLog.log");
         try
         {
             Assert.Equal(text, program.click("sendSms", DialogResult.Yes)[0]);
+            // A log that cannot be opened is reported, and the message is sent all the same.
+            File.Move(log, log + ".sent");
+            Directory.CreateDirectory(log);
+            Assert.StartsWith("logContact", program.click("sendSms", DialogResult.Yes, DialogResult.OK)[1]);
         }
         finally
         {
             Console.SetOut(console);
+            if (Directory.Exists(log)) Directory.Delete(log);
         }
-        Assert.Equal("SMS to 0222: " + text, sent.ToString().Trim());
-        string[] log = File.ReadAllLines(Path.Combine(folder, "TrackerSmsLog.log"));
-        Assert.Equal("0222; " + text, log[log.Length - 3]);
-        Assert.EndsWith(" SENT", log[log.Length - 1]);
+        Assert.Equal(new[] { "SMS to 0222: " + text, "SMS to 0222: " + text }, sent.ToString().Trim().Split('\n').Select(l => l.Trim()));
+        string[] lines = File.ReadAllLines(log + ".sent");
+        Assert.Equal("0222; " + text, lines[lines.Length - 3]);
+        Assert.EndsWith(" SENT", lines[lines.Length - 1]);
     }
 }
