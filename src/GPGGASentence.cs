@@ -82,9 +82,9 @@ public class GPGGASentence : NMEASentence {
       }
       else
       {
-        // GGA carries no date, so today's local date is combined with the UTC hour shifted by
+        // GGA carries no date, so today's UTC date is combined with the UTC time, then shifted by
         // UTCOffset.
-        GmtDateTime = DateTime.Today;
+        GmtDateTime = DateTime.UtcNow.Date;
 
         GmtDateTime = GmtDateTime.AddHours(hour + Reader.UTCOffset);
         GmtDateTime = GmtDateTime.AddMinutes(minute);
