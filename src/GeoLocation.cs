@@ -346,6 +346,8 @@ public class GeoLocation
        }
        catch (Exception ex)
        {   MessageBox.Show("GeoLocation(String Trk, ..) : " + ex.Message);
+           // A line that does not parse gives no point: the caller leaves it out.
+           throw;
        }
    }
    

@@ -77,7 +77,7 @@ public class GeoPattern
 	}
 
 	public void DrawTrackPoint(GeoLocation refL, int radius, double scalePix, Pen pen)
-	{   canvas.DrawEllipse(pen, pixelLongitude(refL, scalePix), pixelLatitude(refL, scalePix), 2*radius, 2*radius);
+	{   canvas.DrawEllipse(pen, pixelLongitude(refL, scalePix) - radius, pixelLatitude(refL, scalePix) - radius, 2*radius, 2*radius);
 	}
 
 	public void DrawTrackLine(GeoLocation t0, GeoLocation t, double scalePix, Pen pen)

@@ -455,6 +455,7 @@ public class RouteTrackingControl : Panel
         // equals kmMaximal, 150.
         int radius = (int)(radiusBase * (1 - (double)scaleN / kmMaximal));
         int textsize = (int)(textSizeBase * (1 - (double)scaleN / kmMaximal));
+        font.Dispose();
         font = new Font("Microsoft Sans Serif", textsize, FontStyle.Regular);
 
         if (newLocCenter != null) { cPattern.setCenterLocation(g, cx, cy, newLocCenter); }
@@ -551,7 +552,9 @@ public class RouteTrackingControl : Panel
                 while ((line = trackfs.ReadLine()) != null)
                 {
                     sum++;
-                    points.Add(new GeoLocation(line, loctype));
+                    // A line that does not parse has been reported by GeoLocation and is left out.
+                    try { points.Add(new GeoLocation(line, loctype)); }
+                    catch (Exception) { }
                 }				//while !eof
 
                 trackfs.Close();
