@@ -1084,7 +1084,7 @@ public Reader()
 /// </summary>
 private void setRefPointText()
     {
-if(LandScape == true) RefPoL.Text = String.Format(" {0:0000.00} km\n {1:000}°\n ",RefPoDistance/1000.0,(int)RefPoAngle)+refPointLocation.getProvider();
+if(LandScape == true) RefPoL.Text = String.Format("{0:0000.00} km\n {1:000}°\n ",RefPoDistance/1000.0,(int)RefPoAngle)+refPointLocation.getProvider();
      else      RefPoL.Text = String.Format("{0:0000.00} km {1:000}° ",RefPoDistance/1000.0,(int)RefPoAngle)+refPointLocation.getProvider();
 if(RefPoL.Text.Length > RefPoTextLn)  RefPoL.Text  = RefPoL.Text.Substring(0,RefPoTextLn);
     }
