@@ -27,7 +27,7 @@ public class CourseTrackingControl : Panel
 	public CourseTrackingControl()
 	{
 		BackColor = System.Drawing.Color.DarkBlue;
-		SuspendLayout();
+		ResumeLayout();
 	}
 	
 	/// <summary>

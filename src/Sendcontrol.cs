@@ -389,7 +389,7 @@ public class RouteTrackingControl : Panel
         tr = t;
         this.BackColor = Color.White;
         cPattern = new GeoPattern("gpc");
-        this.SuspendLayout();
+        this.ResumeLayout();
     }				//public RouteTrackingControl
 
     public bool centerTrack()
